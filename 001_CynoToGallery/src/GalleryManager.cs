@@ -421,6 +421,20 @@ namespace CynoTo.Gallery
             UpdateCGPanel();
         }
 
+        // 切换Movie Page
+        public void OnSwitchMoviePage(int dir)
+        {
+            if (movie_maxPage == 0)
+                return;
+
+            // 翻到第一页或最后一页后不能再翻
+            if ((dir == -1 && movie_curPageIndex == 0) || (dir == 1 && movie_curPageIndex == (movie_maxPage - 1)))
+                return;
+
+            movie_curPageIndex = Mathf.Clamp(movie_curPageIndex + dir, 0, movie_maxPage - 1);
+            UpdateMoviePanel();
+        }
+
         // 切换面板：CG
         public void OnSwitchCGPanel()
         {
