@@ -121,8 +121,6 @@ namespace UnityEngine
             this.height = height;
         }
 
-        Texture2D() { }
-
         // Data that does not decode leaves the texture 8x8, as Unity does.
         public bool LoadImage(byte[] data)
         {
