@@ -204,7 +204,8 @@ namespace Tests
             Assert.False(Shown("MoviePlayer") || Shown("DialoguePanel"));
 
             Run("call Gallery OnOpenMovieIndex 0", "mouse 0", "mouse 0");
-            var state = Find<Movie>("M1(Clone)").graphic.AnimationState;
+            var graphic = Find<Movie>("M1(Clone)").graphic;
+            var state = graphic.AnimationState;
             Assert.True(Shown("MoviePlayer"));
             Assert.Equal(new[] { "start", "wind" }, new[] { state.GetCurrent(0).Animation.Name, state.GetCurrent(1).Animation.Name });
             Assert.Contains("Sound: voice/M1_start", Printed);
@@ -220,8 +221,8 @@ namespace Tests
             Run("call MoviePlayer OnPlayClip 2", "wait 3");
             Assert.Equal("finale", state.GetCurrent(0).Animation.Name);
             Run("call MoviePlayer OnChangeSkin 1", "call MoviePlayer OnChangeSpeed 2");
-            Assert.Equal("night", Find<Movie>("M1(Clone)").graphic.Skeleton.Skin.Name);
-            Assert.Equal(2, Find<Movie>("M1(Clone)").graphic.timeScale);
+            Assert.Equal("night", graphic.Skeleton.Skin.Name);
+            Assert.Equal(2, graphic.timeScale);
 
             Run("call MoviePlayer Close");
             Assert.False(Shown("MoviePlayer"));

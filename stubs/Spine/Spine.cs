@@ -10,9 +10,8 @@ namespace Spine
 {
     public class ExposedList<T>
     {
-        // Exactly Count long.
+        // Exactly as long as the list: no spare slots at its end.
         public T[] Items = new T[0];
-        public int Count => Items.Length;
     }
 
     public class Skin
@@ -64,7 +63,7 @@ namespace Spine
 
     public class Skeleton
     {
-        public SkeletonData Data { get; }
+        internal SkeletonData Data { get; }
         public Skin Skin { get; private set; }
 
         public Skeleton(SkeletonData data) { Data = data; }
@@ -79,8 +78,8 @@ namespace Spine
     public class TrackEntry
     {
         public Animation Animation { get; internal set; }
-        public bool Loop { get; internal set; }
-        public float TrackTime { get; internal set; }
+        internal bool Loop { get; set; }
+        internal float TrackTime { get; set; }
         public float MixDuration { get; set; }
 
         public float AnimationTime => Loop && Animation.Duration > 0 ? TrackTime % Animation.Duration : Math.Min(TrackTime, Animation.Duration);

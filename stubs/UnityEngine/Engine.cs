@@ -71,9 +71,11 @@ namespace UnityEngine
                 return null;
             if (!loaded.TryGetValue((typeof(T), path), out var asset))
             {
-                string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".json");
                 if (typeof(T) == typeof(TextAsset))
+                {
+                    string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".json");
                     asset = File.Exists(file) ? new TextAsset { text = File.ReadAllText(file) } : null;
+                }
                 else
                     asset = (Object)Activator.CreateInstance(typeof(T), true);
                 if (asset != null)
@@ -144,7 +146,6 @@ namespace UnityEngine
         public AudioClip clip;
 
         public void Play() => Console.WriteLine("Sound: " + clip?.name);
-        public void Stop() { }
         public void PlayOneShot(AudioClip clip, float volumeScale = 1) => Console.WriteLine("Sound: " + clip?.name);
     }
 

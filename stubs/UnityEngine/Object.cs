@@ -257,8 +257,7 @@ namespace UnityEngine
         public Vector3 localScale = Vector3.one;
         public Rect rect;
 
-        public Transform parent { get => parentField; set => SetParent(value); }
-        public int childCount => children.Count;
+        public Transform parent => parentField;
         public Transform GetChild(int index) => children[index];
         public Transform Find(string n) => children.Find(c => c.name == n);
 
