@@ -73,8 +73,9 @@ namespace CynoTo.Gallery
 
         public void Init(AnimationState.TrackEntryEventDelegate eventAction)
         {
-            // 使用第一个皮肤
+            // 使用第一个皮肤（initialSkinName 只在骨骼初始化时读取，已初始化的骨骼要直接换上）
             graphic.initialSkinName = skins[0].name;
+            ChangeSkin(0);
 
             // 播放配置的环境动画组
             for (int i = 0; i < environmentLoopClips.Length; i++)

@@ -261,7 +261,7 @@ namespace TORRINOR
                 // Caption paths are resolved against the directory of the list URL, e.g.
                 // ".../partner/news/pc" gives ".../partner/news".
                 string rootPath = url.Substring(0, url.LastIndexOf('/'));
-                var configRequest = UnityWebRequest.Get(Path.Combine(url));
+                using var configRequest = UnityWebRequest.Get(Path.Combine(url));
                 yield return configRequest.SendWebRequest();
                 // A failed URL is skipped, and later URLs still load.
                 if (!string.IsNullOrEmpty(configRequest.error))
@@ -280,7 +280,7 @@ namespace TORRINOR
 
                 foreach (var n in config.news)
                 {
-                    var captionRequest = UnityWebRequest.Get(Path.Combine(rootPath, n.caption));
+                    using var captionRequest = UnityWebRequest.Get(Path.Combine(rootPath, n.caption));
                     yield return captionRequest.SendWebRequest();
                     // An item whose caption fails to download is left out of news entirely.
                     if (!string.IsNullOrEmpty(captionRequest.error))

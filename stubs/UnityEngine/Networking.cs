@@ -6,7 +6,7 @@ using System.Text;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         string url;
@@ -32,6 +32,9 @@ namespace UnityEngine.Networking
             }
             return new AsyncOperation { isDone = true };
         }
+
+        // Nothing native to release here: the response is disposed once it is read.
+        public void Dispose() { }
     }
 
     public class DownloadHandler
