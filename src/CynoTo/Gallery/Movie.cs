@@ -29,9 +29,9 @@ namespace CynoTo.Gallery
         public string[] environmentLoopClips;
 
         // 当前动画播到的时间
-        public float curAniamtionTime => graphic.AnimationState.GetCurrent(0).AnimationTime;
+        public float curAnimationTime => graphic.AnimationState.GetCurrent(0).AnimationTime;
         // 当前动画总时间
-        public float curAniamtionDuration => graphic.AnimationState.GetCurrent(0).Animation.Duration;
+        public float curAnimationDuration => graphic.AnimationState.GetCurrent(0).Animation.Duration;
         // 动画速度
         public float animationTimeScale { get => graphic.timeScale; set { graphic.timeScale = value; } }
 

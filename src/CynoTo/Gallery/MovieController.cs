@@ -26,7 +26,7 @@ namespace CynoTo.Gallery
             // 非循环动作播完后，自动播放下一个动作
             if (isLoop || curClipIndex >= movie.clips.Length - 1)
                 return;
-            if (movie.curAniamtionTime >= movie.curAniamtionDuration)
+            if (movie.curAnimationTime >= movie.curAnimationDuration)
                 OnPlayClip(curClipIndex + 1);
         }
 
