@@ -49,7 +49,7 @@ namespace Spine
 
     public class SkeletonData
     {
-        public ExposedList<Skin> skins = new ExposedList<Skin>();
+        internal ExposedList<Skin> skins = new ExposedList<Skin>();
         public ExposedList<Skin> Skins => skins;
         public readonly Animation[] animations;
 

@@ -36,7 +36,7 @@ namespace CynoTo.Dialogues
                 {
                     // With no skin name, the skin at index 1 is used; fewer than two skins throws
                     // and ends in the warning below.
-                    skeletonGraphic.Skeleton.SetSkin((skeletonGraphic.SkeletonData).skins.Items[1]);
+                    skeletonGraphic.Skeleton.SetSkin(skeletonGraphic.SkeletonData.Skins.Items[1]);
                 }
                 // Resets attachments so parts of the previous skin don't linger.
                 skeletonGraphic.Skeleton.SetSlotsToSetupPose();
