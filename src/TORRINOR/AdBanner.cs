@@ -217,7 +217,7 @@ namespace TORRINOR
             }
 
             Vector2 startPos = titleTsf.position;
-            Vector2 toPos = enter ? (Vector2)titleShowPoint.position : (Vector2)titleHidePoint.position;
+            Vector2 toPos = enter ? titleShowPoint.position : titleHidePoint.position;
 
             yield return CoroutineUtil.IWhile(enter ? 0.4f : 0.2f, (t) =>
             {
@@ -261,7 +261,7 @@ namespace TORRINOR
                 // Caption paths are resolved against the directory of the list URL, e.g.
                 // ".../partner/news/pc" gives ".../partner/news".
                 string rootPath = url.Substring(0, url.LastIndexOf('/'));
-                using var configRequest = UnityWebRequest.Get(Path.Combine(url));
+                using var configRequest = UnityWebRequest.Get(url);
                 yield return configRequest.SendWebRequest();
                 // A failed URL is skipped, and later URLs still load.
                 if (!string.IsNullOrEmpty(configRequest.error))
@@ -310,8 +310,7 @@ namespace TORRINOR
         {
             try
             {
-                NewsConfig result = JsonUtility.FromJson<NewsConfig>(json);
-                return result;
+                return JsonUtility.FromJson<NewsConfig>(json);
             }
             catch
             {
