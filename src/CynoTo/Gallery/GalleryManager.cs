@@ -181,7 +181,7 @@ namespace CynoTo.Gallery
                         // as they were, so a stale sprite can come back only if the count grows.
                         skinImgs[j].gameObject.SetActive(j < p.skins.Length);
 
-                        if (j < portraits[i].skins.Length)
+                        if (j < p.skins.Length)
                             skinImgs[j].sprite = SaveManager.IsGirlSkinUnlocked(curGirlID, j) ? p.skins[j].iconSpr : skinLockedSpr;
                     }
                 }
@@ -220,12 +220,9 @@ namespace CynoTo.Gallery
                 if (i < (cgIDs.Length - startingIndex))
                 {
                     string cgName = cgIDs[startingIndex + i];
-                    var lockSpr = cg_thumbnaiLockedSpr;
-
                     var cg = ConfigManager.Instance.GetCG(cgName);
                     Sprite unlockSpr = ConfigManager.Instance.GetSprite(cg?.thumbnail);
-                    var b = SaveManager.IsUnlocked("cg_" + cgName);
-                    cg_thumbnails[i].sprite = b ? unlockSpr : lockSpr;
+                    cg_thumbnails[i].sprite = SaveManager.IsUnlocked("cg_" + cgName) ? unlockSpr : cg_thumbnaiLockedSpr;
                     cg_thumbnails[i].gameObject.SetActive(true);
                 }
                 else
@@ -275,12 +272,9 @@ namespace CynoTo.Gallery
                 if (i < (movieIDs.Length - startingIndex))
                 {
                     string movieName = movieIDs[startingIndex + i];
-                    var lockSpr = movie_thumbnaiLockedSpr;
-
                     var movie = ConfigManager.Instance.GetMovie(movieName);
                     Sprite unlockSpr = movie?.thumbnail;
-                    var b = SaveManager.IsUnlocked("movie_" + movieName);
-                    movie_thumbnails[i].sprite = b ? unlockSpr : lockSpr;
+                    movie_thumbnails[i].sprite = SaveManager.IsUnlocked("movie_" + movieName) ? unlockSpr : movie_thumbnaiLockedSpr;
                     movie_thumbnails[i].gameObject.SetActive(true);
                 }
                 else
