@@ -382,7 +382,7 @@ namespace CynoTo.Gallery
                     if (index == 1) Init(3);
                     break;
 
-                case 2: // 当前是2，按下的是1，用0代表妹子1，2代表妹子3
+                case 2: // 当前是2，按下的是1，用0代表妹子1，1代表妹子3
                     if (index == 0) Init(1);
                     if (index == 1) Init(3);
                     break;
@@ -542,9 +542,9 @@ namespace CynoTo.Gallery
         }
 
         // 设置视频图标的红点显隐
-        public void SetGalleryMovieButtonDotVisible(bool visibled)
+        public void SetGalleryMovieButtonDotVisible(bool visible)
         {
-            movieDot.SetActive(visibled);
+            movieDot.SetActive(visible);
         }
     }
 }
